@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Sets GameManager's shared ground flag.
+/// </summary>
+public class PlayerFootSensorScript : MonoBehaviour
+{
+    public PlayerFootSensorScript()
+    {
+    }
+
+    /// <summary>
+    /// Any collider entering sets the flag, whatever its tag.
+    /// </summary>
+    private void onTriggerEnter(Collider col)
+    {
+        GameManager.isPlayerTouchingGround = true;
+        if (col.gameObject.tag == "Grass")
+        {
+            GameManager.isPlayerTouchingGround = true;
+        }
+    }
+}
