@@ -12,7 +12,7 @@ public class PlayerFootSensorScript : MonoBehaviour
     /// <summary>
     /// Any collider entering sets the flag, whatever its tag.
     /// </summary>
-    private void onTriggerEnter(Collider col)
+    private void OnTriggerEnter(Collider col)
     {
         GameManager.isPlayerTouchingGround = true;
         if (col.gameObject.tag == "Grass")
