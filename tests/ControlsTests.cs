@@ -13,6 +13,7 @@ public class ControlsTests {
 
 	[Fact]
 	public void FireButtonHoldsShootingOnlyWhilePressedAndScalesWithTheScreen () {
+		Play.Empty();
 		Screen.width = 960;
 		ShootScript fire = Button<ShootScript>();
 		Engine.Frame();
@@ -30,6 +31,7 @@ public class ControlsTests {
 
 	[Fact]
 	public void AdsButtonTogglesAndSitsInTheBottomRightCorner () {
+		Play.Empty();
 		Screen.width = 1280;
 		ADSScript ads = Button<ADSScript>();
 		Engine.Frame();

@@ -21,6 +21,7 @@ public class PhysicsTests {
 
 	[Fact]
 	public void ColliderEnteringTheFootSensorSetsTheGroundFlag () {
+		Play.Empty();
 		BoxCollider sensor = Box("FootSensor", Vector3.zero);
 		sensor.isTrigger = true;
 		sensor.gameObject.AddComponent<PlayerFootSensorScript>();
@@ -38,6 +39,7 @@ public class PhysicsTests {
 
 	[Fact]
 	public void BroadcasterForwardsEnterStayAndExitToItsTarget () {
+		Play.Empty();
 		BoxCollider trigger = Box("Trigger", Vector3.zero);
 		trigger.isTrigger = true;
 		Recorder target = new GameObject("Target").AddComponent<Recorder>();
