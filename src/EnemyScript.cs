@@ -284,6 +284,7 @@ public class EnemyScript : MonoBehaviour {
 			{
 				GameManager.Instance.addSound(transform.position, .25f, gameObject);
 				GameManager.numEnemiesKilled++;
+				GameManager.Instance.enemyKilled();
 				if (weaponEquipped == WeaponType.SniperRifle) {
 					laserSight.enabled = false;
 				}
