@@ -46,7 +46,6 @@ namespace UnityEngine {
 	public class LineRenderer : Renderer {
 		Vector3[] positions = new Vector3[2];
 
-		public int positionCount { get { return positions.Length; } }
 		public void SetPosition (int index, Vector3 position) { positions[index] = position; }
 		public Vector3 GetPosition (int index) { return positions[index]; }
 	}
@@ -54,11 +53,11 @@ namespace UnityEngine {
 	public class ParticleSystem : Component {
 		public float time;
 		public bool isPlaying { get; private set; }
-		public int particleCount { get; private set; }
 
-		public void Play () { isPlaying = true; particleCount = 1; }
+		public void Play () { isPlaying = true; }
 		public void Stop () { isPlaying = false; }
-		public void Clear () { particleCount = 0; }
+		// No particle is drawn, so there are none to clear.
+		public void Clear () { }
 	}
 
 	public class AudioClip : Object {
@@ -120,10 +119,8 @@ namespace UnityEngine {
 
 		public void SetFloat (int id, float value) { floats[id] = value; }
 		public void SetFloat (string name, float value) { SetFloat(StringToHash(name), value); }
-		public float GetFloat (string name) { float v; return floats.TryGetValue(StringToHash(name), out v) ? v : 0f; }
 		public void SetBool (int id, bool value) { bools[id] = value; }
 		public void SetBool (string name, bool value) { SetBool(StringToHash(name), value); }
-		public bool GetBool (string name) { bool v; return bools.TryGetValue(StringToHash(name), out v) && v; }
 	}
 
 	/// <summary>There is no navigation mesh: the agent walks a straight line on its own height.</summary>
@@ -177,7 +174,6 @@ namespace UnityEngine {
 
 		public Material (Shader shader) { this.shader = shader; }
 		public void SetFloat (string name, float value) { floats[name] = value; }
-		public float GetFloat (string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
 	}
 
 	/// <summary>Rendering draws nothing.</summary>

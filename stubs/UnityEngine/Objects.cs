@@ -13,8 +13,6 @@ namespace UnityEngine {
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
-		public int GetInstanceID () { return RuntimeHelpers.GetHashCode(this); }
-
 		// Like Unity's, a destroyed object compares equal to null.
 		public static bool operator == (Object a, Object b) {
 			bool an = (object)a == null || a.destroyed, bn = (object)b == null || b.destroyed;
@@ -35,7 +33,6 @@ namespace UnityEngine {
 
 		// The object goes at the end of the frame; a GameObject takes its children with it.
 		public static void Destroy (Object obj) { Engine.Destroy(obj); }
-		public static void DestroyImmediate (Object obj) { Engine.DestroyNow(obj); }
 	}
 
 	public sealed class GameObject : Object {
@@ -62,14 +59,12 @@ namespace UnityEngine {
 		internal GameObject (bool bare) { }
 
 		public Transform transform { get { return m_Transform; } internal set { m_Transform = value; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_Active; } }
 		public bool activeInHierarchy {
 			get { return m_Active && !destroyed && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
 		}
 
 		public void SetActive (bool value) { m_Active = value; }
-		public bool CompareTag (string t) { return tag == t; }
 
 		public Component AddComponent (Type type) {
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -112,7 +107,6 @@ namespace UnityEngine {
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessage (string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
@@ -125,11 +119,9 @@ namespace UnityEngine {
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 
-		public Component GetComponent (Type type) { return go.GetComponent(type); }
 		public T GetComponent<T> () { return go.GetComponent<T>(); }
 		public T[] GetComponents<T> () { return go.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T> () { return go.GetComponentsInChildren<T>(); }
-		public void SendMessage (string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component {
@@ -176,7 +168,6 @@ namespace UnityEngine {
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
 		public Vector3 position {
 			get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
@@ -189,8 +180,6 @@ namespace UnityEngine {
 		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint (Vector3 p) {
 			Vector3 local = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);

@@ -9,7 +9,6 @@ namespace UnityEngine {
 		public bool enabled = true;
 		public bool isTrigger;
 
-		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		// Half-size of the shape that a moving body sweeps along its path.
 		internal virtual Vector3 sweepExtents { get { return bounds.extents; } }
@@ -95,22 +94,18 @@ namespace UnityEngine {
 
 	public struct ContactPoint {
 		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision {
 		public GameObject gameObject;
-		public Collider collider;
 		public ContactPoint[] contacts;
 		public Vector3 relativeVelocity;
-		public Transform transform { get { return gameObject.transform; } }
 	}
 
 	public struct RaycastHit {
 		public Collider collider;
 		public Vector3 point, normal;
 		public float distance;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics {
@@ -229,16 +224,16 @@ namespace UnityEngine {
 				if (was == hit.collider) continue;
 				Rigidbody other = hit.collider.GetComponent<Rigidbody>();
 				Vector3 relative = v - (other != null ? other.velocity : Vector3.zero);
-				Report(body.gameObject, hit.collider, own, hit.point, hit.normal, relative);
-				Report(hit.collider.gameObject, own, hit.collider, hit.point, -hit.normal, -relative);
+				Report(body.gameObject, hit.collider, hit.point, hit.normal, relative);
+				Report(hit.collider.gameObject, own, hit.point, -hit.normal, -relative);
 			}
 			Triggers();
 		}
 
-		static void Report (GameObject to, Collider other, Collider self, Vector3 point, Vector3 normal, Vector3 relative) {
+		static void Report (GameObject to, Collider other, Vector3 point, Vector3 normal, Vector3 relative) {
 			Collision col = new Collision {
-				gameObject = other.gameObject, collider = other, relativeVelocity = relative,
-				contacts = new ContactPoint[] { new ContactPoint { point = point, normal = normal, thisCollider = self, otherCollider = other } }
+				gameObject = other.gameObject, relativeVelocity = relative,
+				contacts = new ContactPoint[] { new ContactPoint { point = point, normal = normal } }
 			};
 			Message(to, "OnCollisionEnter", col);
 		}
