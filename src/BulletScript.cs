@@ -103,7 +103,7 @@ public class BulletScript : MonoBehaviour {
 			hurtEnemy = false;
 			GameManager.bullets[indexInPool].inUse = false;
 			GameManager.Instance.resetBullet(indexInPool);
-			transform.rotation = Quaternion.FromToRotation(lastContactPoint.normal, Vector3.up);
+			transform.rotation = Quaternion.FromToRotation(Vector3.up, lastContactPoint.normal);
 			componentTransform.position = lastContactPoint.point;
 		}
 	}

@@ -270,7 +270,7 @@ public class EnemyScript : MonoBehaviour {
 			if (value < _health) {
 				timeSinceHurt   = 0;
 				hurtAddAngle    = 60;
-				if (_health / maxHealth <= 0.5f) {
+				if (value / maxHealth <= 0.5f) {
 					lookIK.enabled            = false;
 					agent.updateRotation = true;
 					agent.updatePosition = true;

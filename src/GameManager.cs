@@ -390,7 +390,7 @@ public class GameManager : MonoBehaviour
     public void addBulletHole(Vector3 loc, Vector3 normal, Transform parent)
     {
         //Find orientiation to put texture
-        Quaternion q = Quaternion.FromToRotation(normal, Vector3.up);
+        Quaternion q = Quaternion.FromToRotation(Vector3.up, normal);
         GameObject hole = (GameObject)Instantiate(bulletHole, loc, q);
         hole.transform.parent = parent;
     }

@@ -391,7 +391,7 @@ public class PlayerScript : MonoBehaviour {
 			
 			// Kicks the camera 0.14 to 0.20 units backwards. Update eases x and z back toward the
 			// rest position.
-			transform.localPosition = transform.rotation * Vector3.back * (0.14f + Random.Range(0f, 0.06f));
+			transform.localPosition += transform.rotation * Vector3.back * (0.14f + Random.Range(0f, 0.06f));
 			
 			int x1 = GameManager.Instance.GetAvailableParticleSystem();
 
@@ -715,10 +715,8 @@ public class PlayerScript : MonoBehaviour {
 			else
 				cameraLerpSpeed = 10.0f;
 			
-			// Moves cameraYToGunRotation toward its previous value, weighted by the lerp factor;
-			// when that factor exceeds 1 it returns the previous value unchanged. Climb follows
-			// gunRotationYToCamera most closely at low frame rates.
-			cameraYToGunRotation = Mathf.Lerp(gunRotationYToCamera, cameraYToGunRotation, Time.deltaTime * cameraLerpSpeed);
+			// Moves cameraYToGunRotation toward gunRotationYToCamera, faster while shooting.
+			cameraYToGunRotation = Mathf.Lerp(cameraYToGunRotation, gunRotationYToCamera, Time.deltaTime * cameraLerpSpeed);
 
 			Vector2 temp2 = Vector2.zero;
 			

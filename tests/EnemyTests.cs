@@ -144,9 +144,9 @@ public class EnemyTests {
 	[Fact]
 	public void HurtEnemyChasesThenRunsBackToGuardOnceBelowHalf () {
 		Play.Level(0);
-		Ak.damagePerson(60, Ak.transform.position, Vector3.zero);
+		Ak.damagePerson(40, Ak.transform.position, Vector3.zero);
 		Assert.Equal(EnemyScript.AIMoveAction.MovingToPlayer, Ak.currentMoveAction);
-		Ak.damagePerson(10, Ak.transform.position, Vector3.zero);
+		Ak.damagePerson(20, Ak.transform.position, Vector3.zero);
 		Assert.Equal(EnemyScript.AIMoveAction.RunningAwayToGuard, Ak.currentMoveAction);
 		Assert.Equal(3.5f, Ak.GetComponent<NavMeshAgent>().speed);
 	}

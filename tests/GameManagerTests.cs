@@ -75,7 +75,7 @@ public class GameManagerTests {
 		Gm.addBulletHole(new Vector3(1, 2, 4.5f), Vector3.back, wall);
 		Transform hole = wall.GetChild(0);
 		Assert.Equal(new Vector3(1, 2, 4.5f), hole.position);
-		Assert.Equal(Vector3.up, hole.rotation * Vector3.back);
+		Assert.Equal(Vector3.back, hole.rotation * Vector3.up);
 	}
 
 	[Fact]

@@ -47,8 +47,10 @@ public class PlayerTests {
 		PlayerScript p = Play.Player;
 		AudioSource[] sounds = p.gunObject.GetComponents<AudioSource>();
 		Light light = p.gunObject.transform.GetChild(0).GetComponent<Light>();
+		float height = p.transform.localPosition.y;
 		Play.Hold("mouse0 1");
 		Assert.Equal("20/126", p.ammoText.text);
+		Assert.Equal(height, p.transform.localPosition.y, 2);
 		GameManager.bulletObject bullet = GameManager.bullets[49];
 		Assert.True(bullet.inUse);
 		Assert.Equal("PlayerBullet", bullet.gObject.tag);
@@ -71,6 +73,7 @@ public class PlayerTests {
 		int shots = 21 - int.Parse(p.ammoText.text.Split('/')[0]);
 		Assert.InRange(shots, 7, 11);
 		Assert.Equal(1f, Play.Get<float>(p, "spread"), 3);
+		Assert.InRange(p.transform.localEulerAngles.x, 350f, 359.5f);
 
 		Play.Hold("60");
 		for (int i = 0; i < GameManager.bullets.Length; i++) GameManager.bullets[i].inUse = true;
