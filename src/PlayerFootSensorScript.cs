@@ -5,10 +5,6 @@ using UnityEngine;
 /// </summary>
 public class PlayerFootSensorScript : MonoBehaviour
 {
-    public PlayerFootSensorScript()
-    {
-    }
-
     /// <summary>
     /// Any collider entering sets the flag, whatever its tag.
     /// </summary>
