@@ -9,8 +9,8 @@ public class ADSScript : MonoBehaviour, IPointerDownHandler {
 		RectTransform rectTrans = GetComponent<RectTransform>();
 		// Scales from a 1920-wide reference, e.g. 100 px at width 1080 gives 100*1080/1920*2.5 ≈
 		// 140.6 px.
-		rectTrans.sizeDelta = rectTrans.sizeDelta *(float)Screen.width/1920f*2.5f;
-		rectTrans.position = new Vector2 ((float)Screen.width-rectTrans.sizeDelta.x*0.5f,rectTrans.sizeDelta.y*0.5f);
+		rectTrans.sizeDelta = rectTrans.sizeDelta * Screen.width/1920f*2.5f;
+		rectTrans.position = new Vector2 (Screen.width-rectTrans.sizeDelta.x*0.5f,rectTrans.sizeDelta.y*0.5f);
 	}
 
 	public void OnPointerDown(PointerEventData data){

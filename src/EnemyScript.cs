@@ -469,14 +469,13 @@ public class EnemyScript : MonoBehaviour {
 				bulletIndex = GameManager.Instance.GetAvailableBullet();
 			}
 
-			int index = bulletIndex;
-			if (index == -1) {
+			if (bulletIndex == -1) {
 				continue;
 			}
-			GameManager.bulletObject  myBulletObject = GameManager.bullets[index];
+			GameManager.bulletObject  myBulletObject = GameManager.bullets[bulletIndex];
 			if(bulletIndex != -1 && !myBulletObject.inUse) {
 				didOneShoot = true;
-				GameManager.bullets[index].inUse     = true;
+				GameManager.bullets[bulletIndex].inUse     = true;
 				myBulletObject.gObject.transform.localScale = Vector3.one;
 				myBulletObject.bulletScript.damage    = weaponDamage;
 				myBulletObject.gObject.tag            = "EnemyBullet";
@@ -484,7 +483,7 @@ public class EnemyScript : MonoBehaviour {
 				myBulletObject.bulletScript.owner     = gameObject;
 				myBulletObject.particleSystem.Stop();
 				myBulletObject.gObject.SetActive      (true);
-				GameManager.bullets[index].lifetime          = 0;
+				GameManager.bullets[bulletIndex].lifetime          = 0;
 				myBulletObject.trail.enabled          = true;
 				myBulletObject.boxCollider.enabled    = true;
 				myBulletObject.rigidBody.isKinematic  = false;
@@ -524,7 +523,7 @@ public class EnemyScript : MonoBehaviour {
 			gunSounds2.Play();
 			playFirstAudioSource  = true;
 		}
-		gunObject.transform.localPosition = new Vector3(originalGunPosition.x, originalGunPosition.y, originalGunPosition.z + -0.25f);
+		gunObject.transform.localPosition = new Vector3(originalGunPosition.x, originalGunPosition.y, originalGunPosition.z - 0.25f);
 
 		muzzleFlash.SetActive(true);
 		Invoke("disableMuzzleFlash", 0.04f);
@@ -599,8 +598,7 @@ public class EnemyScript : MonoBehaviour {
 			timeSinceLastShot += Time.deltaTime;
 			timeInCurrentGunAction += Time.deltaTime;
 			
-			Vector3 gunLocOr = gunObject.transform.localPosition;
-			gunObject.transform.localPosition = Vector3.Lerp(gunLocOr, originalGunPosition, Time.deltaTime * 20);
+			gunObject.transform.localPosition = Vector3.Lerp(gunObject.transform.localPosition, originalGunPosition, Time.deltaTime * 20);
 			if(soundInterest > 0) {
 				soundInterest = Mathf.Max(soundInterest - Time.deltaTime, 0);
 				if(soundInterest <= 0)

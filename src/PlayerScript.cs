@@ -223,13 +223,13 @@ public class PlayerScript : MonoBehaviour {
 
 		// Scales the UI against a 1920 px wide reference. At 960 px wide the factor is 0.5 * 2.5 =
 		// 1.25.
-		healthText.fontSize = (int)((float)healthText.fontSize * ((float)Screen.width / 1920.0f) * 2.5f);
-		healthText.rectTransform.sizeDelta = healthText.rectTransform.sizeDelta * ((float)Screen.width / 1920.0f) * 2.5f;
+		healthText.fontSize = (int)(healthText.fontSize * (Screen.width / 1920.0f) * 2.5f);
+		healthText.rectTransform.sizeDelta = healthText.rectTransform.sizeDelta * (Screen.width / 1920.0f) * 2.5f;
 		
-		ammoText.fontSize = (int)((float)ammoText.fontSize *  ((float)Screen.width / 1920.0f) * 2.5f);
-		ammoText.rectTransform.sizeDelta = ammoText.rectTransform.sizeDelta *  ((float)Screen.width / 1920.0f) * 2.5f;
+		ammoText.fontSize = (int)(ammoText.fontSize *  (Screen.width / 1920.0f) * 2.5f);
+		ammoText.rectTransform.sizeDelta = ammoText.rectTransform.sizeDelta *  (Screen.width / 1920.0f) * 2.5f;
 
-		hurtMarker.rectTransform.sizeDelta = hurtMarker.rectTransform.sizeDelta *  ((float)Screen.width / 1920.0f) * 2.5f;
+		hurtMarker.rectTransform.sizeDelta = hurtMarker.rectTransform.sizeDelta *  (Screen.width / 1920.0f) * 2.5f;
 
 		desaturateScript = GetComponent<DesaturateEffect>();
 		
@@ -245,7 +245,7 @@ public class PlayerScript : MonoBehaviour {
 	{
 		// Moves whatever the reserve can spare into the magazine. With 5 loaded and 100 in
 		// reserve, 16 move. With 5 loaded and 10 in reserve, all 10 move.
-		int roundsToReload = (int)Mathf.Min(Mathf.Clamp((float)totalRounds, 0, (float)(magSize - roundsInMagazine)), (float)totalRounds);
+		int roundsToReload = Mathf.Min(Mathf.Clamp(totalRounds, 0, magSize - roundsInMagazine), totalRounds);
 		
 		// An empty magazine with no more than one magazine left in reserve takes the entire
 		// reserve.
@@ -291,8 +291,7 @@ public class PlayerScript : MonoBehaviour {
 			return;
 		}
 
-		int x = bulletIndex;
-		GameManager.bulletObject bullet = GameManager.bullets[x];
+		GameManager.bulletObject bullet = GameManager.bullets[bulletIndex];
 
 		//If no bullet was available, don't fire...
 		if (bulletIndex != -1 && !bullet.inUse)
@@ -306,7 +305,7 @@ public class PlayerScript : MonoBehaviour {
 			bullet.gObject.tag = "PlayerBullet";
 			bullet.gObject.layer = LayerMask.NameToLayer("PlayerBullet");
 			
-			GameManager.bullets[x].inUse = true;
+			GameManager.bullets[bulletIndex].inUse = true;
 			
 			bullet.boxCollider.height = 1; //Reset collider height
 			
@@ -323,7 +322,7 @@ public class PlayerScript : MonoBehaviour {
 			bullet.gObject.SetActive(true);
 			
 			//Reset bullet lifetime...
-			GameManager.bullets[x].lifetime = 0f;
+			GameManager.bullets[bulletIndex].lifetime = 0f;
 			
 			//Enable Trail
 			bullet.trail.enabled = true;
@@ -387,7 +386,7 @@ public class PlayerScript : MonoBehaviour {
 			}
 			
 			//Bullet has been fired, now we'll decrement the total bullets from this magazine (not the absolute total, but the maximum magazine value)
-			gunObject.transform.localPosition = new Vector3 (targetGunPosition.x + Random.Range(-0.002f, 0.002f), targetGunPosition.y, Mathf.Clamp(gunObject.transform.localPosition.z + -0.03f, targetGunPosition.z - maxRecoil, targetGunPosition.z));
+			gunObject.transform.localPosition = new Vector3 (targetGunPosition.x + Random.Range(-0.002f, 0.002f), targetGunPosition.y, Mathf.Clamp(gunObject.transform.localPosition.z - 0.03f, targetGunPosition.z - maxRecoil, targetGunPosition.z));
 			
 			// Kicks the camera 0.14 to 0.20 units backwards. Update eases x and z back toward the
 			// rest position.
@@ -754,7 +753,7 @@ public class PlayerScript : MonoBehaviour {
 						{
 							if (currentTouch.phase == TouchPhase.Began)
 							{
-								if (currentTouch.position.x > (float)Screen.width / 2.0f)
+								if (currentTouch.position.x > Screen.width / 2.0f)
 								{
 									//This is our aiming finger
 									aimingFingerID = currentTouch.fingerId;

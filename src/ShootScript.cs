@@ -12,7 +12,7 @@ public class ShootScript : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
 		RectTransform rTransform = GetComponent<RectTransform>();
 		// Uses the same 1920 px reference scaling as the player's HUD text.
-		rTransform.sizeDelta = rTransform.sizeDelta * ((float)Screen.width / 1920.0f) * 2.5f;
+		rTransform.sizeDelta = rTransform.sizeDelta * (Screen.width / 1920.0f) * 2.5f;
 	}
 
 	void Update()
