@@ -27,19 +27,19 @@ public class BulletScript : MonoBehaviour {
 		bool isPlayerBullet = false;
 		//if this bullet was fired by the PLAYER
 		if (gameObject.tag == "PlayerBullet") {
-			typeOfObjectToHurt = "Player";
-			otherObjectTypeIgnore = "Enemy";
+			otherObjectTypeIgnore = "Player";
+			typeOfObjectToHurt = "Enemy";
 			isPlayerBullet = true;
 		} else {
 			//if bullet was fired by the ENEMY
-			typeOfObjectToHurt = "Enemy";
-			otherObjectTypeIgnore = "Player";
+			otherObjectTypeIgnore = "Enemy";
+			typeOfObjectToHurt = "Player";
 		}
 		ContactPoint contactPoint = col.contacts [0];
 		Vector3 contactPointLocation = contactPoint.point;
-		// Contacts with the typeOfObjectToHurt tag, or with any bullet, are skipped: no damage and
+		// Contacts with the otherObjectTypeIgnore tag, or with any bullet, are skipped: no damage and
 		// no return to the pool.
-		if(col.gameObject.tag != typeOfObjectToHurt && !col.gameObject.tag.Contains("Bullet"))
+		if(col.gameObject.tag != otherObjectTypeIgnore && !col.gameObject.tag.Contains("Bullet"))
 		{
 			// inUse stops a contact that arrives after the bullet has been released from dealing
 			// damage.
@@ -52,7 +52,7 @@ public class BulletScript : MonoBehaviour {
 					}
 					GameManager.bullets[indexInPool].particleSystem.Play ();
 				} else {
-					if(col.gameObject.tag == otherObjectTypeIgnore){
+					if(col.gameObject.tag == typeOfObjectToHurt){
 						// hurtEnemy limits a bullet to one damaging hit until Update clears it.
 						// Contacts that arrive before that release deal no damage.
 						if(!hurtEnemy){
@@ -64,7 +64,7 @@ public class BulletScript : MonoBehaviour {
 									// 45.
 									lastDmg *= 4.5f;
 								}
-								// Every collider tagged as otherObjectTypeIgnore needs an
+								// Every collider tagged as typeOfObjectToHurt needs an
 								// EnemyBodyPartScript with enemyScript set, or this throws.
 								EnemyScript enemyScript = col.gameObject.GetComponent<EnemyBodyPartScript>().enemyScript;
 								if(enemyScript.damagePerson(lastDmg, col.contacts[0].point, col.relativeVelocity)){

@@ -20,8 +20,8 @@ public class CameraFacingBillboard : MonoBehaviour
 	
 	void Update()
 	{
-		Plane groundPlane = new Plane(m_Camera.transform.forward, m_Camera.transform.position);
-		float distance = groundPlane.GetDistanceToPoint(transform.position);
+		Plane cameraPlane = new Plane(m_Camera.transform.forward, m_Camera.transform.position);
+		float distance = cameraPlane.GetDistanceToPoint(transform.position);
 		// Distance along the camera's forward keeps the on-screen size fixed, e.g. distance 10
 		// with objectScale 0.1 gives initialScale.
 		transform.localScale = initialScale * distance * objectScale;

@@ -401,12 +401,12 @@ public class EnemyScript : MonoBehaviour {
 	bool isAimingAtPlayer() {
 		RaycastHit hit;
 		Vector3 dirToPlayer = (playerObject.transform.position - gunObject.transform.position).normalized;
-		Vector3 dir = gunObject.transform.position;
+		Vector3 pos = gunObject.transform.position;
 		float angle = Vector3.Angle (dirToPlayer, gunObject.transform.rotation * gunRotationmodifier);
 		float aimConeAngle = 10;
 		
 		if (angle < aimConeAngle) {
-			if(Physics.Raycast(dir, dirToPlayer, out hit, 500, aimRaycastMask)){
+			if(Physics.Raycast(pos, dirToPlayer, out hit, 500, aimRaycastMask)){
 				if(hit.collider.gameObject.tag == "Player") {
 					return true;
 				}
@@ -485,7 +485,7 @@ public class EnemyScript : MonoBehaviour {
 				myBulletObject.gObject.SetActive      (true);
 				GameManager.bullets[bulletIndex].lifetime          = 0;
 				myBulletObject.trail.enabled          = true;
-				myBulletObject.boxCollider.enabled    = true;
+				myBulletObject.capsuleCollider.enabled    = true;
 				myBulletObject.rigidBody.isKinematic  = false;
 
 				float spreadRad = weaponSpread * Mathf.Deg2Rad;
@@ -739,9 +739,9 @@ public class EnemyScript : MonoBehaviour {
 			if (tryingToAimToPlayer && lookingAtPlayer) {
 				agent.speed = (originalAgentSpeed/ 2);
 				agent.updateRotation = false;
-				Vector3 dirToPlayer =  gunObject.transform.position - GameManager.playerColliderGlobal.gameObject.transform.position;
-				Vector3 dirToPlayerFlat = new Vector3( -dirToPlayer.x, 0,
-                    -dirToPlayer.z );
+				Vector3 dirFromPlayer =  gunObject.transform.position - GameManager.playerColliderGlobal.gameObject.transform.position;
+				Vector3 dirToPlayerFlat = new Vector3( -dirFromPlayer.x, 0,
+                    -dirFromPlayer.z );
 
                 if (dirToPlayerFlat.x != 0 && dirToPlayerFlat.z != 0) {
                     transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation( dirToPlayerFlat ), Time.deltaTime * 5);
@@ -756,7 +756,7 @@ public class EnemyScript : MonoBehaviour {
 					lookIK.solver.IKPositionWeight = 1f;
 				}
 				if (moveGun) {
-					gunObject.transform.rotation = Quaternion.Lerp(gunObject.transform.rotation, Quaternion.LookRotation(dirToPlayer) * gunRotationQuatModifier, Time.deltaTime *22);
+					gunObject.transform.rotation = Quaternion.Lerp(gunObject.transform.rotation, Quaternion.LookRotation(dirFromPlayer) * gunRotationQuatModifier, Time.deltaTime *22);
 				}
 
 

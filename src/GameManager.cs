@@ -16,7 +16,7 @@ public class GameManager : MonoBehaviour
         public GameObject gObject;
         public TrailRenderer trail;
         public Rigidbody rigidBody;
-        public CapsuleCollider boxCollider;
+        public CapsuleCollider capsuleCollider;
         public BulletScript bulletScript;
         public TrailRendererHelper trailHelper;
         public ParticleSystem particleSystem;
@@ -280,17 +280,17 @@ public class GameManager : MonoBehaviour
             bullets[i].gObject = (GameObject)Instantiate(bulletPrefab, Vector3.zero, Quaternion.identity);
             bullets[i].trail = bullets[i].gObject.GetComponent<TrailRenderer>();
             bullets[i].rigidBody = bullets[i].gObject.GetComponent<Rigidbody>();
-            bullets[i].boxCollider = bullets[i].gObject.GetComponent<CapsuleCollider>();
+            bullets[i].capsuleCollider = bullets[i].gObject.GetComponent<CapsuleCollider>();
             bullets[i].particleSystem = bullets[i].gObject.GetComponent<ParticleSystem>();
             bullets[i].bulletScript = bullets[i].gObject.GetComponent<BulletScript>();
             bullets[i].trailHelper = bullets[i].gObject.GetComponent<TrailRendererHelper>();
 
             // Bullets spawn at the player, so they never collide with the player's own collider.
-            Physics.IgnoreCollision(bullets[i].boxCollider, playerCollider);
+            Physics.IgnoreCollision(bullets[i].capsuleCollider, playerCollider);
 
             // A parked bullet is kinematic, with its collider and trail off, until it is fired.
             bullets[i].trail.enabled = false;
-            bullets[i].boxCollider.enabled = false;
+            bullets[i].capsuleCollider.enabled = false;
             bullets[i].rigidBody.isKinematic = true;
             
             // Lets the bullet find its own slot in this pool.
@@ -398,7 +398,7 @@ public class GameManager : MonoBehaviour
     public void resetBullet(int i)
     {
         bullets[i].trail.enabled = false;
-        bullets[i].boxCollider.enabled = false;
+        bullets[i].capsuleCollider.enabled = false;
         bullets[i].inUse = false;
         bullets[i].rigidBody.isKinematic = true;
         bullets[i].canUse = true;
@@ -451,7 +451,7 @@ public class GameManager : MonoBehaviour
                 if (bullets[i].lifetime >= .9f)
                 {    
                     bullets[i].trail.enabled = false;
-                    bullets[i].boxCollider.enabled = false;
+                    bullets[i].capsuleCollider.enabled = false;
                     bullets[i].rigidBody.isKinematic = true;
                     bullets[i].inUse = false;
                     bullets[i].lifetime = 0;
@@ -464,7 +464,7 @@ public class GameManager : MonoBehaviour
             {
                 // Free bullets are forced back to the parked state every frame.
                 bullets[i].trail.enabled = false;
-                bullets[i].boxCollider.enabled = false;
+                bullets[i].capsuleCollider.enabled = false;
                 bullets[i].inUse = false;
                 bullets[i].rigidBody.isKinematic = true;
                 bullets[i].canUse = true;

@@ -307,7 +307,7 @@ public class PlayerScript : MonoBehaviour {
 			
 			GameManager.bullets[bulletIndex].inUse = true;
 			
-			bullet.boxCollider.height = 1; //Reset collider height
+			bullet.capsuleCollider.height = 1; //Reset collider height
 			
 			bullet.bulletScript.damage = weaponDamage;
 			bullet.bulletScript.lifetime = 0f;
@@ -328,7 +328,7 @@ public class PlayerScript : MonoBehaviour {
 			bullet.trail.enabled = true;
 			
 			//Enable bullet's collider...
-			bullet.boxCollider.enabled = true;
+			bullet.capsuleCollider.enabled = true;
 			
 			//Accept non-ray casting physics!
 			bullet.rigidBody.isKinematic = false;
@@ -392,17 +392,17 @@ public class PlayerScript : MonoBehaviour {
 			// rest position.
 			transform.localPosition += transform.rotation * Vector3.back * (0.14f + Random.Range(0f, 0.06f));
 			
-			int x1 = GameManager.Instance.GetAvailableParticleSystem();
+			int particleIndex = GameManager.Instance.GetAvailableParticleSystem();
 
 			// Muzzle smoke comes from the shared pool. It is skipped when none is free.
-			if (x1 != -1 && !GameManager.particleSystems[x1].inUse)
+			if (particleIndex != -1 && !GameManager.particleSystems[particleIndex].inUse)
 			{
-				GameManager.particleSystemObject pSystem = GameManager.particleSystems[x1];
+				GameManager.particleSystemObject pSystem = GameManager.particleSystems[particleIndex];
 				pSystem.gObject.transform.position = gunObject.transform.TransformPoint(muzzlePoint.localPosition);
 				pSystem.gObject.transform.rotation = bullet.gObject.transform.rotation;
 				pSystem.pSystem.Play();
-				GameManager.particleSystems[x1].inUse = true;
-				GameManager.particleSystems[x1].lifetime = 0f;
+				GameManager.particleSystems[particleIndex].inUse = true;
+				GameManager.particleSystems[particleIndex].lifetime = 0f;
 			}
 
 			roundsInMagazine -= 1;
@@ -660,11 +660,11 @@ public class PlayerScript : MonoBehaviour {
 			{
 				absWave = waveSlice_gun * bobbingAmount;
 
-				float xxx = movement.magnitude;
+				float movementMagnitude = movement.magnitude;
 				
-				xxx = Mathf.Clamp(xxx, 0f, 1f);
+				movementMagnitude = Mathf.Clamp(movementMagnitude, 0f, 1f);
 
-				absWave = xxx * absWave;
+				absWave = movementMagnitude * absWave;
 
 				transform.localPosition = Vector3.Lerp(transform.localPosition, new Vector3(transform.localPosition.x, midpoint + absWave, transform.localPosition.z), Time.deltaTime * 10f);
 			}
@@ -717,7 +717,7 @@ public class PlayerScript : MonoBehaviour {
 			// Moves cameraYToGunRotation toward gunRotationYToCamera, faster while shooting.
 			cameraYToGunRotation = Mathf.Lerp(cameraYToGunRotation, gunRotationYToCamera, Time.deltaTime * cameraLerpSpeed);
 
-			Vector2 temp2 = Vector2.zero;
+			Vector2 lookDelta = Vector2.zero;
 			
 			if (mobile == true)
 			{
@@ -773,7 +773,7 @@ public class PlayerScript : MonoBehaviour {
 					{
 						// Converts the finger movement to a fraction of the screen, times 75 and
 						// the sensitivity.
-						temp2 = new Vector2((finger.deltaPosition.x / Screen.width) * 75 * sensitivityX, (finger.deltaPosition.y / Screen.height) * 75 * sensitivityY);
+						lookDelta = new Vector2((finger.deltaPosition.x / Screen.width) * 75 * sensitivityX, (finger.deltaPosition.y / Screen.height) * 75 * sensitivityY);
 					}
 				}	
 			}
@@ -782,7 +782,7 @@ public class PlayerScript : MonoBehaviour {
 		{	
 			if (axes == RotationAxes.MouseXAndY)
 			{
-				temp2 = new Vector2(Input.GetAxis("Mouse X") * sensitivityX, 
+				lookDelta = new Vector2(Input.GetAxis("Mouse X") * sensitivityX, 
 				                             Input.GetAxis("Mouse Y") * sensitivityY);
 			}
 			else if (axes == RotationAxes.MouseX)
@@ -837,11 +837,11 @@ public class PlayerScript : MonoBehaviour {
 			shooting = false;
 		}
 	
-		normalRotationX += temp2.x;
+		normalRotationX += lookDelta.x;
 		
 		float rotationX = normalRotationX + gunRotationX;
 		
-		rotationY += temp2.y;
+		rotationY += lookDelta.y;
 
 		rotationY = Mathf.Clamp(rotationY, minimumY, maximumY);
 		
@@ -857,9 +857,9 @@ public class PlayerScript : MonoBehaviour {
 		gunRecoilZ = Mathf.Lerp(gunRecoilZ, 0f, Time.deltaTime * 15f);
 		
 		//Applying gun sway...
-		float XAmount = temp2.x * amount;
+		float XAmount = lookDelta.x * amount;
 		float YAmount = 0f;
-		float ZAmount = temp2.y * amount;
+		float ZAmount = lookDelta.y * amount;
 		
 		XAmount = Mathf.Clamp(XAmount, -maxamount, maxamount);
 		YAmount = Mathf.Clamp(YAmount, -maxamount, maxamount);
