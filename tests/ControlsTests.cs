@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>J4's and J16's on-screen controls, through frames of the engine stand-in.</summary>
+/// <summary>The on-screen aim and fire buttons and their screen scaling, through frames of the engine stand-in.</summary>
 public class ControlsTests {
 
 	static T Button<T> () where T : MonoBehaviour {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Bullet hits, the enemies' AI and death, and level flow (J5, J6, J7, J9).</summary>
+/// <summary>Bullet hits, the enemies' AI and death, and level flow.</summary>
 public class EnemyTests {
 
 	static EnemyScript Ak { get { return Play.Enemy(0); } }

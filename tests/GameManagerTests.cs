@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The GameManager's services (J10), the billboard (J11), the IK cull (J12) and the blood system (J14).</summary>
+/// <summary>The GameManager's services, the billboard, the IK cull and the blood system.</summary>
 public class GameManagerTests {
 
 	static GameManager Gm { get { return GameManager.Instance; } }

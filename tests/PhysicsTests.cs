@@ -3,7 +3,7 @@ using RootMotion;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J13 and J15's TriggerEventBroadcaster, through the stand-in's physics step.</summary>
+/// <summary>The foot sensor and RootMotion's TriggerEventBroadcaster, through the stand-in's physics step.</summary>
 public class PhysicsTests {
 
 	class Recorder : MonoBehaviour {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The player's jobs (J1, J2, J3, J4, J8, J16) through the levels that example/ builds.</summary>
+/// <summary>Moving, looking, firing, reloading, aiming, health and screen scaling of the player, through the levels that example/ builds.</summary>
 public class PlayerTests {
 
 	static Transform Body { get { return GameManager.playerColliderGlobal.transform; } }
